@@ -406,6 +406,7 @@ namespace Lormebex.Ciaza.Ciaza11
 			if( (!Page3.KoszNosowaCheck.Checked) ||
 			    riskMANT <0) {
 			    Page7.textMANTNBsn.Text = "";
+			    Page7.textBox2.Text = "";
 			    riskMANTNBsn = -1;
 			    
 			    calcMANTNBhh();
