@@ -199,7 +199,7 @@ namespace Lormebex.Ciaza.Ciaza11
 			wykresRiskControl.Paint += (s, e) =>
 			{
 				Size r = wykresRiskControl.ClientSize;
-				float sx = (r.Width - 60) / WykresRisk.Krzywa.Max(p => p.X), sy = (r.Height - 60) / WykresRisk.Krzywa.Max(p => p.Y);
+				float sx = (r.Width - 60) / 50f, sy = (r.Height - 60) / 80f;
 				Func<PointF, PointF> xy = p => new PointF(40 + p.X * sx, r.Height - 30 - p.Y * sy);
 				e.Graphics.DrawLines(Pens.Black, new[] { new PointF(40, 10), xy(PointF.Empty), new PointF(r.Width - 10, r.Height - 30) });
 				e.Graphics.DrawString("Ryzyko porodu ≤ 32 tyg. [%]", Font, Brushes.Black, 44, 4);
@@ -228,7 +228,7 @@ namespace Lormebex.Ciaza.Ciaza11
 			ZarodekSelector = FunHelp.Dodaj(this, null, new ItemSelector());
 			CheckBoxTrisWywiad = FunHelp.Dodaj(this, "Trisomia w wywiadzie", new CheckBox());
 			comboBox1 = FunHelp.Dodaj(this, "Pochodzenie etniczne", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 150 });
-			comboBox1.Items.AddRange(new[] { "europejskie", "afrokaraibskie", "azjatyckie" });
+			comboBox1.Items.AddRange(new[] { "kaukaskie", "afrokaraibskie", "azjatyckie" });
 			comboBox1.SelectedIndex = 0;
 			textMAsn = FunHelp.Dodaj(this, "T21, wiek, w badaniu", new TextBox());
 			textMAhh = FunHelp.Dodaj(this, "T21, wiek, przy porodzie", new TextBox());

@@ -72,8 +72,10 @@ public class Ciaza11Tests
 		Assert.True(c.Page1.checkBoxCiazaMnoga.Checked);
 		Pozycje("1/2", c);
 		c.Page3.CRL.Text = "60";
+		c.Page7.CheckBoxTrisWywiad.Checked = true;
 		Klik(c.Page3.ZarodekSelector, ">");
 		Assert.Equal("", c.Page3.CRL.Text);
+		Assert.True(c.Page7.CheckBoxTrisWywiad.Checked);
 		c.Page3.CRL.Text = "45";
 		Klik(c.Page3.ZarodekSelector, "<");
 		Assert.Equal("60", c.Page3.CRL.Text);
