@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -30,7 +31,7 @@ namespace Lormebex.Common
 		public int MaxItems { get; set; }
 		private int currentItem;
 		private Label label = new Label { Left = 120, Top = 5 };
-		private Control container;
+		private List<Control> pola = new List<Control>();
 		private Type recordType;
 		private DataList list;
 
@@ -55,9 +56,8 @@ namespace Lormebex.Common
 			{
 				currentItem = value;
 				label.Text = value + "/" + MaxItems;
-				foreach(Control c in container.Controls)
+				foreach(Control c in pola)
 				{
-					if(c.Name == "") continue;
 					object v = Rekord[c.Name];
 					if(c is TextBox) c.Text = "" + v;
 					if(c is CheckBox) ((CheckBox)c).Checked = true.Equals(v);
@@ -73,13 +73,13 @@ namespace Lormebex.Common
 
 		public void Connect(Control container, Type recordType, AbstractDataModule data, DataList list)
 		{
-			this.container = container;
 			this.recordType = recordType;
 			this.list = list;
 			if(list.Count == 0) list.Add(Activator.CreateInstance(recordType));
 			foreach(Control c in container.Controls)
 			{
 				if(c.Name == "") continue;
+				pola.Add(c);
 				EventHandler zapisz = (s, e) => Rekord[c.Name] = c is TextBox ? c.Text : (object)(c is CheckBox ? ((CheckBox)c).Checked : ((RadioButton)c).Checked);
 				if(c is TextBox) c.TextChanged += zapisz;
 				if(c is CheckBox) ((CheckBox)c).CheckedChanged += zapisz;

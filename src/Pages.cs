@@ -123,9 +123,10 @@ namespace Lormebex.Ciaza.Ciaza11
 			CRL.TextChanged += (s, e) =>
 			{
 				double crl;
-				int dni = 0;
-				wiekCRL.Text = double.TryParse(CRL.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out crl)
-					? (dni = (int)Math.Round(8.052 * Math.Sqrt(crl) + 23.73)) / 7 + "+" + dni % 7 : "";
+				wiekCRL.Text = "";
+				if(!double.TryParse(CRL.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out crl)) return;
+				int dni = (int)Math.Round(8.052 * Math.Sqrt(crl) + 23.73);
+				wiekCRL.Text = dni / 7 + "+" + dni % 7;
 			};
 		}
 
