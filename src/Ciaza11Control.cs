@@ -243,8 +243,8 @@ namespace Lormebex.Ciaza.Ciaza11
 		private void DlugoscSzyjki_TextChanged(object sender, EventArgs e)
 		{
 			string dlugoscSzyjki = Page4.DlugoscSzyjki.Text;
-			if(!dlugoscSzyjki.Equals("")) {
-				double dlugoscSzyjkiVal = double.Parse(dlugoscSzyjki, CultureInfo.InvariantCulture);
+			double dlugoscSzyjkiVal;
+			if(!dlugoscSzyjki.Equals("") && double.TryParse(dlugoscSzyjki, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dlugoscSzyjkiVal)) {
 				// The risk value is read from the plotted curve at the measured cervix length, and
 				// only that single point is drawn.
 				double value =  Page6.WykresRisk.getVal(dlugoscSzyjkiVal);
@@ -343,9 +343,8 @@ namespace Lormebex.Ciaza.Ciaza11
 		public void calcMANT() {
 			string crlText = Page3.CRL.Text;
 			string ntText = Page3.NT.Text;
-			if(!ntText.Equals("") && !crlText.Equals("")) {
-				double crl = double.Parse(crlText, CultureInfo.InvariantCulture);
-				double nt = double.Parse(ntText, CultureInfo.InvariantCulture);
+			double crl, nt;
+			if(!ntText.Equals("") && !crlText.Equals("") && double.TryParse(crlText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out crl) && double.TryParse(ntText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out nt)) {
 		 		double riskNT = Util.calcNT(crl, nt);
 		 		
 		 		// oldNT multiplies the calcNT factor by the sn age risk and is kept for
@@ -527,8 +526,8 @@ namespace Lormebex.Ciaza.Ciaza11
 				//brak wieku ciążowego -> 266 dni
 				if(iloscTygodni.X < 0) {
 					// Without a gestational age, the date is 266 days from today less the
-					// CRL-based day count.
-					DateTime termin = DateTime.Now.AddDays(266).AddDays(-crlSumaII);
+					// CRL-based day count averaged over crlSuma.Y entries.
+					DateTime termin = DateTime.Now.AddDays(266).AddDays(-crlSumaII/crlSuma.Y);
 					Page3.TerminCRL.Text = termin.ToShortDateString();
 				} else {
 					

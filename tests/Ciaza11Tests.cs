@@ -144,6 +144,8 @@ public class Ciaza11Tests
 		Assert.Equal("1/15 1/7 1/9", Teksty(c.Page7.textBox1, c.Page7.textMANTsn, c.Page7.textMANThh));
 		c.Page3.NT.Text = "1.5";
 		Assert.Equal("1/839 1/1466 1/2095", Teksty(c.Page7.textBox1, c.Page7.textMANTsn, c.Page7.textMANThh));
+		c.Page3.NT.Text = "1.5x";
+		Assert.Equal("  ", Teksty(c.Page7.textBox1, c.Page7.textMANTsn, c.Page7.textMANThh));
 	}
 
 	[Fact]
@@ -218,6 +220,7 @@ public class Ciaza11Tests
 		Assert.Equal(new[] { new PointF(15, 4) }, c.Page6.WykresRisk.Punkty);
 		c.Page4.DlugoscSzyjki.Text = "10";
 		c.Page4.DlugoscSzyjki.Text = "";
+		c.Page4.DlugoscSzyjki.Text = "1x";
 		Assert.Equal(new[] { new PointF(10, 41) }, c.Page6.WykresRisk.Punkty);
 		Assert.Equal(new[] { "Ryzyko" }, c.Page6.WykresRisk.Opisy);
 	}
