@@ -188,7 +188,7 @@ namespace Lormebex.Ciaza.Ciaza11
 		public void setWiek()
 		{
 			//wiek matki
-			DateTime dw = Convert.ToDateTime(((Lormebex.Common.DaneOsoboweDataModule)((AbstractDataModule)data)[Lormebex.MainDataModule.DANE_OSOBOWE_KEY])[Common.DaneOsoboweDataModule.WIEK_KEY]);
+			DateTime dw = Convert.ToDateTime(((Lormebex.Common.DaneOsoboweDataModule)data[Lormebex.MainDataModule.DANE_OSOBOWE_KEY])[Common.DaneOsoboweDataModule.WIEK_KEY]);
 			DateTime db = Page1.Opis.DataBadania.Value;
 			// If the exam year is at most one year after the stored birth date, the age is forced
 			// to 1 rather than computed from the day difference.
@@ -295,7 +295,7 @@ namespace Lormebex.Ciaza.Ciaza11
 		 		// shown as 1/N.
 		 		riskMAsn += 0.0075;
 		 	}
-		 	riskMA = (double)1/riskMAsn;
+		 	riskMA = 1/riskMAsn;
 		 	Page7.textMAsn.Text = "1/" + Math.Round(riskMA,0);
 		 	calcMA13();
 		 	calcMA18();
@@ -320,7 +320,7 @@ namespace Lormebex.Ciaza.Ciaza11
 			if(Page7.CheckBoxTrisWywiad.Checked) {
 		 		riskMAhh += 0.0075;
 		 	}
-		 	riskMA = (double)1/riskMAhh;
+		 	riskMA = 1/riskMAhh;
 		 	// Clamped so the display never reads below 1/1 when the added history term pushes the
 		 	// probability above one.
 		 	if(riskMA<1) riskMA = 1;
@@ -350,7 +350,7 @@ namespace Lormebex.Ciaza.Ciaza11
 		 		// oldNT multiplies the calcNT factor by the sn age risk and is kept for
 		 		// calcMANTNB, which reads it back as its base.
 		 		oldNT = riskNT*riskMAsn;
-		 		oldNT = (double)1/oldNT;
+		 		oldNT = 1/oldNT;
 		 		Page7.textBox1.Text = "1/" + Math.Round(oldNT,0);
 		 		
 		 		riskNT = Util.calcNT_FMF(crl,nt, Page7.comboBox1.SelectedIndex);
@@ -425,7 +425,7 @@ namespace Lormebex.Ciaza.Ciaza11
 				if(noseBone) oldNB *= 0.47;
 				else	     oldNB *= 142;
 				
-				oldNB = (double)1/oldNB;
+				oldNB = 1/oldNB;
 				Page7.textBox2.Text = "1/" + Math.Round(oldNB,0);
 			
 				riskMANT *= riskNB;
