@@ -96,9 +96,7 @@ namespace Lormebex.Ciaza.Ciaza11
 		
 		private void Page1_PlodIloscChanged( Page1 page1 )
 		{
-			var ciazaMnoga = page1.checkBoxCiazaMnoga.Checked;
-			
-			Page1_setMultiplikators(ciazaMnoga);
+			Page1_setMultiplikators(page1.checkBoxCiazaMnoga.Checked);
 		}
 		
 		public void Page1_setMultiplikators(bool ciazaMnoga) {
@@ -110,7 +108,6 @@ namespace Lormebex.Ciaza.Ciaza11
 			Page6.CiazaMnoga = ciazaMnoga;
 			Page7.CiazaMnoga = ciazaMnoga;
 			
-			int i = zars.CurrentItem;
 			// When the pregnancy is not multiple, remove embryos from the last one down until one
 			// is left; CurrentItem is set to the last item before each removal.
 			while(zars.MaxItems > 1 && !ciazaMnoga) {
@@ -219,7 +216,7 @@ namespace Lormebex.Ciaza.Ciaza11
 		#endregion
 		private void Page1_CiazaNumerChanged(Page1 page1)
 		{
-			if(this != null && page1.nrCiazy2DataMiesiaczki != null)
+			if(page1.nrCiazy2DataMiesiaczki != null)
 			{
 				int NrCiazy = Convert.ToInt32(page1.CiazaNumer.Value);
 				// The last period date is filled in only when the chosen pregnancy number has a
