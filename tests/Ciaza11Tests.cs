@@ -24,7 +24,7 @@ public class Ciaza11Tests
 		return c;
 	}
 
-	// The exam of issue 4: on 2026-06-01 at 12+0 weeks, CRL 60 mm.
+	// The exam: on 2026-06-01 at 12+0 weeks, CRL 60 mm.
 	Ciaza11Control Trisomia(string nt)
 	{
 		Ciaza11Control c = Badanie();
